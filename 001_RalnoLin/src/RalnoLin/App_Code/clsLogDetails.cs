@@ -179,13 +179,13 @@ namespace RalnoLin.App_Code
                                                     break;
                                             }
 
-                                            int lastIndex = reachedEnd ? index3 + 1 : index3;
+                                            int lastIndex = reachedEnd || keyChanged ? index3 + 1 : index3;
                                             SaveOutput2DataTable(strlist[index2].Split(',')[8], strlist[index2].Split(',')[9],
                                                 strlist[index2].Split(',')[6], Convert.ToDateTime(strlist[index2].Split(',')[3]),
                                                 Convert.ToDateTime(strlist[lastIndex].Split(',')[3]),
                                                 Convert.ToDateTime(strlist[lastIndex].Split(',')[3]),
                                                 Convert.ToString(denialCount));
-                                            index2 = keyChanged ? index3 + 1 : index3;
+                                            index2 = keyChanged || reachedEnd ? index3 + 1 : index3;
                                         }
                                         else
                                         {

@@ -18,7 +18,7 @@ namespace RalnoLin.App_Code
         string strTempPath = string.Empty;
         readonly string strTempFN = string.Empty;
         int iInterval;
-        OleDbConnection cnn1 = new OleDbConnection(); int ipreviousTime;
+        OleDbConnection cnn1; int ipreviousTime;
         System.Timers.Timer myTimer = new System.Timers.Timer();
         readonly clsmodADO clsmodADO = new clsmodADO();
         readonly clsxShell clsxShell = new clsxShell(); 

@@ -151,9 +151,103 @@ namespace ZalbeTor.localhostSPLMClient {
             }
         }
     }
+    
+    [System.Diagnostics.DebuggerStepThroughAttribute()]
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="clsSPLMDetailsContract", Namespace="http://schemas.datacontract.org/2004/07/")]
+    [System.SerializableAttribute()]
+    public class clsSPLMDetailsContract : object, System.Runtime.Serialization.IExtensibleDataObject, System.ComponentModel.INotifyPropertyChanged {
+        
+        [System.NonSerializedAttribute()]
+        private System.Runtime.Serialization.ExtensionDataObject extensionDataField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private System.Data.DataTable DtbFeatureUsageField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private System.Data.DataTable DtbLogTableField;
+        
+        [System.Runtime.Serialization.OptionalFieldAttribute()]
+        private System.Data.DataTable DtbLogTableTmpField;
+        
+        [global::System.ComponentModel.BrowsableAttribute(false)]
+        public System.Runtime.Serialization.ExtensionDataObject ExtensionData {
+            get {
+                return this.extensionDataField;
+            }
+            set {
+                this.extensionDataField = value;
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public System.Data.DataTable DtbFeatureUsage {
+            get {
+                return this.DtbFeatureUsageField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.DtbFeatureUsageField, value) != true)) {
+                    this.DtbFeatureUsageField = value;
+                    this.RaisePropertyChanged("DtbFeatureUsage");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public System.Data.DataTable DtbLogTable {
+            get {
+                return this.DtbLogTableField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.DtbLogTableField, value) != true)) {
+                    this.DtbLogTableField = value;
+                    this.RaisePropertyChanged("DtbLogTable");
+                }
+            }
+        }
+        
+        [System.Runtime.Serialization.DataMemberAttribute()]
+        public System.Data.DataTable DtbLogTableTmp {
+            get {
+                return this.DtbLogTableTmpField;
+            }
+            set {
+                if ((object.ReferenceEquals(this.DtbLogTableTmpField, value) != true)) {
+                    this.DtbLogTableTmpField = value;
+                    this.RaisePropertyChanged("DtbLogTableTmp");
+                }
+            }
+        }
+        
+        public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+        
+        protected void RaisePropertyChanged(string propertyName) {
+            System.ComponentModel.PropertyChangedEventHandler propertyChanged = this.PropertyChanged;
+            if ((propertyChanged != null)) {
+                propertyChanged(this, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
+            }
+        }
+    }
 }
 namespace ZalbeTor.localhostSPLMClient {
     
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
+    [System.ServiceModel.ServiceContractAttribute(ConfigurationName="localhostSPLMClient.IMyServiceSPLM")]
+    public interface IMyServiceSPLM {
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMyServiceSPLM/test", ReplyAction="http://tempuri.org/IMyServiceSPLM/testResponse")]
+        string test();
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMyServiceSPLM/GetClassCryptSPLM", ReplyAction="http://tempuri.org/IMyServiceSPLM/GetClassCryptSPLMResponse")]
+        ZalbeTor.localhostSPLMClient.ClassCrypt GetClassCryptSPLM();
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMyServiceSPLM/bDatabaseUpdation", ReplyAction="http://tempuri.org/IMyServiceSPLM/bDatabaseUpdationResponse")]
+        bool bDatabaseUpdation(ZalbeTor.localhostSPLMClient.clsSPLMDetailsContract clsSPLMDetailsContract);
+        
+        [System.ServiceModel.OperationContractAttribute(Action="http://tempuri.org/IMyServiceSPLM/bSaveUserDeniedLogDetails", ReplyAction="http://tempuri.org/IMyServiceSPLM/bSaveUserDeniedLogDetailsResponse")]
+        bool bSaveUserDeniedLogDetails(ZalbeTor.localhostSPLMClient.clsUserDetailLogContract dbcontract);
+    }
     
     [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
