@@ -49,16 +49,13 @@ namespace SPLMServer
 
         static void Print(string operation, params DataTable[] tables)
         {
-            lock (typeof(MyServiceSPLM))
+            Console.WriteLine(DateTime.Now + " " + operation);
+            foreach (DataTable table in tables)
             {
-                Console.WriteLine(DateTime.Now + " " + operation);
-                foreach (DataTable table in tables)
+                Console.WriteLine("  " + table.TableName + ": " + table.Rows.Count + " rows");
+                foreach (DataRow row in table.Rows)
                 {
-                    Console.WriteLine("  " + table?.TableName + ": " + table?.Rows.Count + " rows");
-                    foreach (DataRow row in table?.Select() ?? new DataRow[0])
-                    {
-                        Console.WriteLine("    " + string.Join(" | ", row.ItemArray));
-                    }
+                    Console.WriteLine("    " + string.Join(" | ", row.ItemArray));
                 }
             }
         }
