@@ -17,8 +17,8 @@ namespace FlexReport.Tests
                 Assert.Equal("http://127.0.0.1:8731/SPLMService", Address());
                 Assert.Equal("/opt/splm/pdlice", workspace.GetValue(Workspace.ClientKey, "pdlicelocation"));
 
-                Assert.Equal("True", workspace.RunConfigTool("-iis 10.1.2.3"));
-                Assert.Equal("http://10.1.2.3/RalnoLinService/SPLMService.svc", Address());
+                Assert.Equal("True", workspace.RunConfigTool("-iis 127.0.0.1:8731"));
+                Assert.Equal("http://127.0.0.1:8731/RalnoLinService/SPLMService.svc", Address());
 
                 Assert.Equal("True", workspace.RunConfigTool("127.0.0.1:8731 /opt/splm/pdlice"));
                 Assert.Equal("http://127.0.0.1:8731/SPLMService", Address());
