@@ -52,7 +52,7 @@ namespace FlexReport.Tests
         }
 
         [Fact]
-        public void LaterTicksSendOnlyNewLinesAndANewLogStartsFromItsFirstLine()
+        public void LaterTicksSendOnlyNewLinesAndAShorterOrNewLogStartsFromItsFirstLine()
         {
             using (RecordingServer server = new RecordingServer())
             using (Workspace workspace = new Workspace())
@@ -65,6 +65,9 @@ namespace FlexReport.Tests
 
                 File.AppendAllLines(log, new[] { DenialLog.Line("carl", "NX_CAM", "09:10:00") });
                 Assert.Equal(new[] { "carl host-carl NX_CAM 09:10:00 09:10:00 09:10:00 1" }, DenialLog.Rows(RecordingServer.Next(server.Denials, 30)));
+
+                File.WriteAllLines(log, new[] { DenialLog.Line("eve", "NX_CAM", "09:20:00") });
+                Assert.Equal(new[] { "eve host-eve NX_CAM 09:20:00 09:20:00 09:20:00 1" }, DenialLog.Rows(RecordingServer.Next(server.Denials, 30)));
                 workspace.StopService();
 
                 string newLog = Path.Combine(workspace.Root, "denials2.log");
@@ -82,14 +85,21 @@ namespace FlexReport.Tests
         static DenialGroupingTests() =>
             Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(Path.GetTempPath(), "flexreport-" + Guid.NewGuid().ToString("N")));
 
-        static string[] Group(params string[] lines)
+        static string[] Group(params string[] lines) => Group(1, lines);
+
+        static string[] Group(int rows, params string[] lines)
         {
             string log = Path.GetTempFileName();
             File.WriteAllLines(log, lines);
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\" + Workspace.ClientKey + @"\SPLM\SPLMFilePath", "strFilePath", log);
             clsLogDetails.dt2.Clear();
             clsLogDetails logDetails = new clsLogDetails();
-            return DenialLog.Rows(logDetails.Flexdebug(logDetails.fillDataTable(true, log, 0, 0, "", 0, "", new DataTable())));
+            DataTable input = new DataTable();
+            for (int row = 0; row < rows; ++row)
+            {
+                logDetails.fillDataTable(true, log, 0, 0, "", 0, "", input);
+            }
+            return DenialLog.Rows(logDetails.Flexdebug(input));
         }
 
         [Fact]
@@ -112,6 +122,13 @@ namespace FlexReport.Tests
                 "anna host-anna NX_DESIGN 09:00:00 09:00:20 09:00:20 3",
             }, Group(DenialLog.Line("bert", "NX_DESIGN", "08:59:00"), DenialLog.Line("anna", "NX_DESIGN", "09:00:00"),
                 DenialLog.Line("anna", "NX_DESIGN", "09:00:10"), DenialLog.Line("anna", "NX_DESIGN", "09:00:20")));
+        }
+
+        [Fact]
+        public void AFileListedTwiceGivesItsRowsOnce()
+        {
+            Assert.Equal(new[] { "anna host-anna NX_DESIGN 09:00:00 09:00:10 09:00:10 2" },
+                Group(2, DenialLog.Line("anna", "NX_DESIGN", "09:00:00"), DenialLog.Line("anna", "NX_DESIGN", "09:00:10")));
         }
 
         [Fact]

@@ -44,11 +44,11 @@ namespace RalnoLin.App_Code
 
         public DataTable Flexdebug(DataTable dtInput)
         {
-            var strlist = new List<string>();
             List<string> stringList1 = new List<string>();
             int count = dtInput.Rows.Count;
             for (int index1 = 0; index1 < count; ++index1)
             {
+                var strlist = new List<string>();
                 try
                 {
                     string path = dtInput.Rows[index1]["FullPath"].ToString();
@@ -76,7 +76,7 @@ namespace RalnoLin.App_Code
                                         string.IsNullOrEmpty(Convert.ToString(subKey2.GetValue("DenielFileName"))))
                                     {
                                         RegistryKey registrySubKey =
-                                            Registry.LocalMachine.CreateSubKey(
+                                            registryKey.CreateSubKey(
                                                 "SOFTWARE\\FENROTOR World\\FENROTOR FlexReport SPLM Client\\SPLM\\SPLMFilePath");
 
                                         registrySubKey.SetValue("DenielCount", num2);
@@ -88,7 +88,7 @@ namespace RalnoLin.App_Code
                                     {
                                         globalDenielLogLength = 2;
                                         num1 = Convert.ToInt32(subKey2.GetValue("DenielCount"));
-                                        RegistryKey registrySubKey = Registry.LocalMachine.CreateSubKey(
+                                        RegistryKey registrySubKey = registryKey.CreateSubKey(
                                             "SOFTWARE\\FENROTOR World\\FENROTOR FlexReport SPLM Client\\SPLM\\SPLMFilePath");
 
                                         registrySubKey.SetValue("DenielCount", num2);
@@ -97,7 +97,7 @@ namespace RalnoLin.App_Code
                                              Convert.ToString(subKey2.GetValue("DenielFileName")) != str)
                                     {
                                         RegistryKey registrySubKey =
-                                            Registry.LocalMachine.CreateSubKey(
+                                            registryKey.CreateSubKey(
                                                 "SOFTWARE\\FENROTOR World\\FENROTOR FlexReport SPLM Client\\SPLM\\SPLMFilePath");
 
                                         registrySubKey.SetValue("DenielCount", num2);
@@ -112,6 +112,8 @@ namespace RalnoLin.App_Code
                                 stringList1 = source.ToList();
                             else if (globalDenielLogLength == 2)
                             {
+                                if (num1 > num2)
+                                    num1 = 0;
                                 int count1 = num2 - num1;
                                 stringList1 = source.ToList().GetRange(num1, count1);
                             }

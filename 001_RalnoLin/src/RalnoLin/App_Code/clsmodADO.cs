@@ -1,5 +1,6 @@
 using System;
 using Microsoft.VisualBasic;
+using Microsoft.VisualBasic.CompilerServices;
 using System.Data.OleDb;
 using Microsoft.Win32;
 using System.Diagnostics;
@@ -315,6 +316,7 @@ namespace RalnoLin.App_Code
 
             catch (Exception e)
             {
+                ProjectData.SetProjectError(e);
                 if ((Information.Err().Number == -2147467259 | Information.Err().Number == 5))
                 {
                     return Retval = !Retval;
@@ -1189,7 +1191,7 @@ namespace RalnoLin.App_Code
 
                 try
                 {
-                    if (strDescription == null)
+                    if (strDescription == null || strDescription == DBNull.Value)
                     {
                         return strFeature;
 
