@@ -92,7 +92,7 @@ namespace FlexReport.Tests
             string log = Path.GetTempFileName();
             File.WriteAllLines(log, lines);
             Registry.SetValue(@"HKEY_LOCAL_MACHINE\" + Workspace.ClientKey + @"\SPLM\SPLMFilePath", "strFilePath", log);
-            clsLogDetails.dt2.Clear();
+            clsLogDetails.dtDeniedUserLog.Clear();
             clsLogDetails logDetails = new clsLogDetails();
             DataTable input = new DataTable();
             for (int row = 0; row < rows; ++row)

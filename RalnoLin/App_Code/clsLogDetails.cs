@@ -9,7 +9,7 @@ namespace RalnoLin.App_Code
 {
     public class clsLogDetails
     {
-        public static DataTable dt2 = new DataTable();
+        public static DataTable dtDeniedUserLog = new DataTable();
 
         public static DateTime globalstartdataTime = default;
 
@@ -44,7 +44,7 @@ namespace RalnoLin.App_Code
 
         public DataTable Flexdebug(DataTable dtInput)
         {
-            List<string> stringList1 = new List<string>();
+            List<string> strNewLines = new List<string>();
             int count = dtInput.Rows.Count;
             for (int index1 = 0; index1 < count; ++index1)
             {
@@ -56,52 +56,52 @@ namespace RalnoLin.App_Code
                     {
                         try
                         {
-                            int num1 = 0;
-                            int num2 = 0;
-                            string[] source = File.ReadAllLines(path);
-                            num2 = Convert.ToInt32(source.Length);
+                            int iLinesRead = 0;
+                            int iLineCount = 0;
+                            string[] strLines = File.ReadAllLines(path);
+                            iLineCount = strLines.Length;
                             using (RegistryKey registryKey =
                                    RegistryKey.OpenBaseKey(RegistryHive.LocalMachine,
                                        Environment.Is64BitOperatingSystem
                                            ? RegistryView.Registry64
                                            : RegistryView.Registry32))
                             {
-                                RegistryKey subKey2 =
+                                RegistryKey getRegistryKey =
                                     registryKey.OpenSubKey(
                                         "SOFTWARE\\FENROTOR World\\FENROTOR FlexReport SPLM Client\\SPLM\\SPLMFilePath");
-                                if (subKey2 != null)
+                                if (getRegistryKey != null)
                                 {
-                                    string str = Convert.ToString(subKey2.GetValue("strFilePath"));
-                                    if (string.IsNullOrEmpty(Convert.ToString(subKey2.GetValue("DenielCount"))) &&
-                                        string.IsNullOrEmpty(Convert.ToString(subKey2.GetValue("DenielFileName"))))
+                                    string strFilePath = Convert.ToString(getRegistryKey.GetValue("strFilePath"));
+                                    if (string.IsNullOrEmpty(Convert.ToString(getRegistryKey.GetValue("DenielCount"))) &&
+                                        string.IsNullOrEmpty(Convert.ToString(getRegistryKey.GetValue("DenielFileName"))))
                                     {
                                         RegistryKey registrySubKey =
                                             registryKey.CreateSubKey(
                                                 "SOFTWARE\\FENROTOR World\\FENROTOR FlexReport SPLM Client\\SPLM\\SPLMFilePath");
 
-                                        registrySubKey.SetValue("DenielCount", num2);
-                                        registrySubKey.SetValue("DenielFileName", str);
+                                        registrySubKey.SetValue("DenielCount", iLineCount);
+                                        registrySubKey.SetValue("DenielFileName", strFilePath);
 
                                         globalDenielLogLength = 1;
                                     }
-                                    else if ((subKey2.GetValue("DenielFileName").ToString() ?? "") == str)
+                                    else if (getRegistryKey.GetValue("DenielFileName").ToString() == strFilePath)
                                     {
                                         globalDenielLogLength = 2;
-                                        num1 = Convert.ToInt32(subKey2.GetValue("DenielCount"));
+                                        iLinesRead = Convert.ToInt32(getRegistryKey.GetValue("DenielCount"));
                                         RegistryKey registrySubKey = registryKey.CreateSubKey(
                                             "SOFTWARE\\FENROTOR World\\FENROTOR FlexReport SPLM Client\\SPLM\\SPLMFilePath");
 
-                                        registrySubKey.SetValue("DenielCount", num2);
+                                        registrySubKey.SetValue("DenielCount", iLineCount);
                                     }
-                                    else if (!string.IsNullOrEmpty(subKey2.GetValue("DenielFileName").ToString() ?? "") &&
-                                             Convert.ToString(subKey2.GetValue("DenielFileName")) != str)
+                                    else if (!string.IsNullOrEmpty(getRegistryKey.GetValue("DenielFileName").ToString()) &&
+                                             Convert.ToString(getRegistryKey.GetValue("DenielFileName")) != strFilePath)
                                     {
                                         RegistryKey registrySubKey =
                                             registryKey.CreateSubKey(
                                                 "SOFTWARE\\FENROTOR World\\FENROTOR FlexReport SPLM Client\\SPLM\\SPLMFilePath");
 
-                                        registrySubKey.SetValue("DenielCount", num2);
-                                        registrySubKey.SetValue("DenielFileName", str);
+                                        registrySubKey.SetValue("DenielCount", iLineCount);
+                                        registrySubKey.SetValue("DenielFileName", strFilePath);
 
                                         globalDenielLogLength = 1;
                                     }
@@ -109,22 +109,22 @@ namespace RalnoLin.App_Code
                             }
 
                             if (globalDenielLogLength == 1)
-                                stringList1 = source.ToList();
+                                strNewLines = strLines.ToList();
                             else if (globalDenielLogLength == 2)
                             {
-                                if (num1 > num2)
-                                    num1 = 0;
-                                int count1 = num2 - num1;
-                                stringList1 = source.ToList().GetRange(num1, count1);
+                                if (iLinesRead > iLineCount)
+                                    iLinesRead = 0;
+                                int iNewLineCount = iLineCount - iLinesRead;
+                                strNewLines = strLines.ToList().GetRange(iLinesRead, iNewLineCount);
                             }
 
-                            if (stringList1.Count > 0)
-                                stringList1.ForEach((Action<string>)(x =>
+                            if (strNewLines.Count > 0)
+                                strNewLines.ForEach(x =>
                                 {
                                     string[] strArray = x.Split(',');
                                     if (strArray[0].Contains("11"))
                                         strlist.Add(x);
-                                }));
+                                });
                         }
                         catch (Exception ex)
                         {
@@ -168,10 +168,10 @@ namespace RalnoLin.App_Code
                                                 }
 
                                                 ++index3;
-                                                int num = GetFirstDeniel(strlist[index3].Split(',')[2],
+                                                int iSeconds = GetFirstDeniel(strlist[index3].Split(',')[2],
                                                     strlist[index3 + 1].Split(',')[2], strlist[index3].Split(',')[3],
                                                     strlist[index3 + 1].Split(',')[3]);
-                                                int first = firstDeniel + num;
+                                                int first = firstDeniel + iSeconds;
                                                 if (first < 60 && first > 0)
                                                 {
                                                     firstDeniel = first;
@@ -232,7 +232,7 @@ namespace RalnoLin.App_Code
                 }
             }
 
-            return dt2;
+            return dtDeniedUserLog;
         }
 
         public void SaveOutput2DataTable(string struserName, string strHostName, string strAppName,
@@ -240,21 +240,21 @@ namespace RalnoLin.App_Code
         {
             try
             {
-                if (!dt2.Columns.Contains("UserName"))
+                if (!dtDeniedUserLog.Columns.Contains("UserName"))
                 {
-                    dt2.Columns.Add("UserName", typeof(string));
-                    dt2.Columns.Add("HostName", typeof(string));
-                    dt2.Columns.Add("AppName", typeof(string));
-                    dt2.Columns.Add("FirstDenial", typeof(DateTime));
-                    dt2.Columns.Add("LastDenial", typeof(DateTime));
-                    dt2.Columns.Add("OUT", typeof(DateTime));
-                    dt2.Columns.Add("Denials", typeof(int));
+                    dtDeniedUserLog.Columns.Add("UserName", typeof(string));
+                    dtDeniedUserLog.Columns.Add("HostName", typeof(string));
+                    dtDeniedUserLog.Columns.Add("AppName", typeof(string));
+                    dtDeniedUserLog.Columns.Add("FirstDenial", typeof(DateTime));
+                    dtDeniedUserLog.Columns.Add("LastDenial", typeof(DateTime));
+                    dtDeniedUserLog.Columns.Add("OUT", typeof(DateTime));
+                    dtDeniedUserLog.Columns.Add("Denials", typeof(int));
                 }
 
                 if (!string.IsNullOrEmpty(struserName) && !string.IsNullOrEmpty(strHostName) &&
                     !string.IsNullOrEmpty(strAppName))
                 {
-                    dt2.Rows.Add(struserName.Trim(), strHostName.Trim(), strAppName.Trim(), FirstDeniel, LastDeniel,
+                    dtDeniedUserLog.Rows.Add(struserName.Trim(), strHostName.Trim(), strAppName.Trim(), FirstDeniel, LastDeniel,
                         OUT, strDeniels);
                 }
             }
@@ -264,16 +264,16 @@ namespace RalnoLin.App_Code
             }
         }
 
-        private int GetFirstDeniel(string str, string str2, string strfirstDate, string strlastDate)
+        private int GetFirstDeniel(string strSeconds, string strNextSeconds, string strfirstDate, string strlastDate)
         {
-            int num = Convert.ToInt32(str2) - Convert.ToInt32(str);
-            if (num <= 60 && num >= 0)
+            int iSeconds = Convert.ToInt32(strNextSeconds) - Convert.ToInt32(strSeconds);
+            if (iSeconds <= 60 && iSeconds >= 0)
             {
                 globalenddataTime = Convert.ToDateTime(strfirstDate);
                 globalstartdataTime = Convert.ToDateTime(strlastDate);
             }
 
-            return num;
+            return iSeconds;
         }
 
         private DateTime GetLastDeniel(string str)
@@ -286,18 +286,18 @@ namespace RalnoLin.App_Code
 
         private void ErrorLog(string errorDescription, string errormessage)
         {
-            string str5 = AppDomain.CurrentDomain.BaseDirectory + "ErrorLogFiles";
-            string str6 = str5 + "\\RalnoLin-ErrorLog";
-            DirectoryInfo directoryInfo = new DirectoryInfo(str5);
+            string strAppPath = AppDomain.CurrentDomain.BaseDirectory + "ErrorLogFiles";
+            string strFileName = strAppPath + "\\RalnoLin-ErrorLog";
+            DirectoryInfo directoryInfo = new DirectoryInfo(strAppPath);
             if (!directoryInfo.Exists)
                 directoryInfo.Create();
-            string str7 = DateTime.Now.Year.ToString();
-            string str8 = DateTime.Now.Month.ToString();
-            string str9 = DateTime.Now.Day.ToString();
-            string str10 = str7 + "-" + str8 + "-" + str9;
-            using (StreamWriter streamWriter = new StreamWriter(str6 + "_" + str10 + ".txt", true))
+            string tDateYear = DateTime.Now.Year.ToString();
+            string tDateMonth = DateTime.Now.Month.ToString();
+            string tDateDay = DateTime.Now.Day.ToString();
+            string strFileDate = tDateYear + "-" + tDateMonth + "-" + tDateDay;
+            using (StreamWriter streamWriter = new StreamWriter(strFileName + "_" + strFileDate + ".txt", true))
             {
-                streamWriter.WriteLine("Date :" + str10 + "Error Description :" + errorDescription.Trim() +
+                streamWriter.WriteLine("Date :" + strFileDate + "Error Description :" + errorDescription.Trim() +
                                        " Error : " + errormessage);
                 streamWriter.Flush();
             }
