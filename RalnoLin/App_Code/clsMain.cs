@@ -40,7 +40,7 @@ namespace RalnoLin.App_Code
                 clsmodADO.ErrorLog(" Error in Registry temp: ", e.ToString());
                 try
                 {
-                    strTempPath = Environment.ExpandEnvironmentVariables("%TEMP%").ToString();
+                    strTempPath = Environment.ExpandEnvironmentVariables("%TEMP%");
                 }
                 catch (Exception)
                 {
@@ -142,7 +142,7 @@ namespace RalnoLin.App_Code
                 clsmodADO.ErrorLog(DateTime.Now.ToString() + " Error in Getting Log Details: ", e.ToString());
             }
 
-            if ((Convert.ToInt32(DateTime.Now.Minute / iInterval) * iInterval) == DateTime.Now.Minute)
+            if (((DateTime.Now.Minute / iInterval) * iInterval) == DateTime.Now.Minute)
             {
                 if (ipreviousTime != DateTime.Now.Minute) //this restricts execution twice in the same minute
                 {
@@ -288,10 +288,10 @@ namespace RalnoLin.App_Code
                             clsmodADO.ErrorLog(" Error in File.Delete(strTempName2): ", "strTempName2: " + strTempName2 + "  " + e.ToString());
                         }
 
-                        clsSPLMDetailsContract clslsSPLMDetailsContract = new clsSPLMDetailsContract();
-                        clslsSPLMDetailsContract.DtbFeatureUsage = dtFeatureUsage;
-                        clslsSPLMDetailsContract.DtbLogTable = dtLogTable;
-                        clslsSPLMDetailsContract.DtbLogTableTmp = dtLogTable;
+                        clsSPLMDetailsContract clsSPLMDetailsContract = new clsSPLMDetailsContract();
+                        clsSPLMDetailsContract.DtbFeatureUsage = dtFeatureUsage;
+                        clsSPLMDetailsContract.DtbLogTable = dtLogTable;
+                        clsSPLMDetailsContract.DtbLogTableTmp = dtLogTable;
 
                         clsmodADO.DebugLog("dtFeatureUsage count: " + dtFeatureUsage.Rows.Count);
                         clsmodADO.DebugLog("dtLogTable count: " + dtLogTable.Rows.Count);
@@ -300,7 +300,7 @@ namespace RalnoLin.App_Code
                         try
                         {
                             MyServiceSPLMClient ws = new MyServiceSPLMClient();
-                            ws.bDatabaseUpdation(clslsSPLMDetailsContract);
+                            ws.bDatabaseUpdation(clsSPLMDetailsContract);
                             clsmodADO.DebugLog("Datas Updated in database successfully");
                         }
                         catch (Exception e)

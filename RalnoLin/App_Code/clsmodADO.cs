@@ -224,7 +224,7 @@ namespace RalnoLin.App_Code
                 bNewApp = true;
 
             }
-            catch (Exception e_SqlEx)
+            catch (Exception)
             {
                 bNewApp = false;
             }
@@ -242,7 +242,7 @@ namespace RalnoLin.App_Code
                 bNewServer = true;
 
             }
-            catch (Exception e_SqlEx)
+            catch (Exception)
             {
                 bNewServer = false;
             }
@@ -292,7 +292,7 @@ namespace RalnoLin.App_Code
                 DebugLog("Dubug log (ADONET_AddToLog) strFieldNames: " + strFieldNames);
                 DebugLog("Dubug log (ADONET_AddToLog) strServerName: " + strServerName);
                 DebugLog("Dubug log (ADONET_AddToLog) dDateTime: " + dDateTime);
-                DebugLog("Dubug log (ADONET_AddToLog) dDateTime2: " + Strings.Format(dDateTime, "yyyy-MM-dd HH.mm").ToString());
+                DebugLog("Dubug log (ADONET_AddToLog) dDateTime2: " + Strings.Format(dDateTime, "yyyy-MM-dd HH.mm"));
 
                 DebugLog("Dubug log (ADONET_AddToLog) strAppName: " + strAppName);
                 DebugLog("Dubug log (ADONET_AddToLog) iMaxLic: " + iMaxLic);
